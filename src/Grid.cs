@@ -21,6 +21,7 @@ public class Grid : MonoBehaviour {
 		TOP_LEFT = 7,
 		TOP = 8,
 		TOP_RIGHT = 9,
+		NULL,
 	}
 
 	/// <summary>

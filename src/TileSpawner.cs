@@ -1018,8 +1018,8 @@ public class TileSpawner : MonoBehaviour
                 break;
             }
 
-            // This always returns 0, so ShrinkTiles never waits on diagonal slides.
-            return 0;
+            // Half the slide time, so ShrinkTiles waits on diagonal slides.
+            return maxTime;
         }
         #endregion
     #endregion

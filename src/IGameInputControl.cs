@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public interface IGameInputControl
+{
+	void UpdateInput(Vector2 pos, GameObject obj, GameEnum.InputState inState);
+	void DisposeInput();
+}

@@ -1,0 +1,4 @@
+public enum LIMIT
+{
+	MOVES, TIME
+}

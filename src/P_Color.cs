@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class P_Color
+{
+	public string color;
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class VGDebug
+{
+	public static void LogError(string message)
+	{
+		Debug.LogError(message);
+	}
+}

@@ -121,6 +121,9 @@ public class MapController : MonoBehaviour
 		}
 
 		CreateTiles(level);
+		// Watermelon anchors are registered while the tiles are drawn; from here on a redraw that
+		// comes with no match refunds its hit.
+		tileSpawner.isDone = true;
 
 		gameInputProcessor = new InputProcessorMatch3(this);
 		gameInputControl = new InputControlMatch3(this);

@@ -259,7 +259,8 @@ public class Tile : MonoBehaviour
 		{
 			tileData.data++;
 			tileSpawner.SetTileMainRender(this);
-			LeanTween.scale(gameObject, Vector3.one * 1.2f, 0.15f).setLoopPingPong().setRepeat(1);
+			transform.localScale = Vector3.one * 1.2f;
+			LeanTween.scale(gameObject, Vector3.one, 0.3f);
 			time = Mathf.Max(time, 0.3f);
 			return true;
 		}

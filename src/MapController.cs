@@ -132,7 +132,7 @@ public class MapController : MonoBehaviour
 		touchInputHandler.gameInputControl = gameInputControl;
 
 		tileSpawner.InitProcessData();
-		if (tileSpawner.CheckInitialMatch())
+		while (tileSpawner.CheckInitialMatch())
 		{
 			tileSpawner.ResetBoard(GetPlainGemGrids());
 		}

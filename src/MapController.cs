@@ -120,7 +120,7 @@ public class MapController : MonoBehaviour
 			CreateBorders(grid);
 		}
 
-		CreateTiles(level);
+		List<Grid> anyColorGrids = CreateTiles(level);
 		// Watermelon anchors are registered while the tiles are drawn; from here on a redraw that
 		// comes with no match refunds its hit.
 		tileSpawner.isDone = true;
@@ -134,7 +134,7 @@ public class MapController : MonoBehaviour
 		tileSpawner.InitProcessData();
 		while (tileSpawner.CheckInitialMatch())
 		{
-			tileSpawner.ResetBoard(GetPlainGemGrids());
+			tileSpawner.ResetBoard(anyColorGrids);
 		}
 		foreach (Grid grid in gridList)
 		{
@@ -145,8 +145,13 @@ public class MapController : MonoBehaviour
 		}
 	}
 
-	void CreateTiles(P_Level level)
+	/// <summary>
+	/// Returns the grids of plain gems of colour "any": the start reshuffles only those, so the
+	/// level's own colours stay where they are placed.
+	/// </summary>
+	List<Grid> CreateTiles(P_Level level)
 	{
+		List<Grid> anyColorGrids = new List<Grid>();
 		Dictionary<Grid, P_Object> objects = new Dictionary<Grid, P_Object>();
 		foreach (P_Object pObject in level.objects)
 		{
@@ -169,6 +174,10 @@ public class MapController : MonoBehaviour
 			}
 			Tile tile = tileSpawner.CreateNewTile(grid, pObject, grid.transform.position);
 			grid.SetTile(tile, true);
+			if (tile.tileData.tileType == TileData.TileType.match_object && tile.tileData.tileModifierType == TileData.TileModifierType.NONE && (string.IsNullOrEmpty(pObject.color_Object) || pObject.color_Object == "any"))
+			{
+				anyColorGrids.Add(grid);
+			}
 		}
 		// A watermelon anchor covers the square above-right of it; the three parts there follow it.
 		foreach (Grid grid in gridList)
@@ -188,6 +197,7 @@ public class MapController : MonoBehaviour
 				}
 			}
 		}
+		return anyColorGrids;
 	}
 
 	/// <summary>

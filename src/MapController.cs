@@ -373,11 +373,11 @@ public class MapController : MonoBehaviour
 	#region Tiles:
 	/// <summary>
 	/// Turns the tile into the special its match shape makes; returns false for a plain line of
-	/// three or a tile that is already special.
+	/// three, a caged gem (it only loses its cage) or a tile that is already special.
 	/// </summary>
 	public bool UpgradeTile(Tile tile, int lengthCount, int dirCount, Grid.Direction swapDirection, Grid.Direction matchDirection, List<Grid> matchedList, bool hasMatch2x2)
 	{
-		if (tile == null || tile.isSpecialActivable || tile.tileData.tileType != TileData.TileType.match_object)
+		if (tile == null || tile.isSpecialActivable || tile.tileData.tileType != TileData.TileType.match_object || tile.tileData.tileModifierType == TileData.TileModifierType.ice_cage)
 		{
 			return false;
 		}

@@ -322,24 +322,11 @@ public class Tile : MonoBehaviour
 			&& (tileData.tileModifierType == TileData.TileModifierType.watermelon_O || tileData.tileModifierType == TileData.TileModifierType.watermelon_I);
 	}
 
-	// Fixed tiles that a clear next to them wears down (every type but gems, specials and the
-	// colour candy).
+	// Fixed tiles that a clear next to them wears down: neither gems nor specials, nor the colour
+	// candy.
 	bool IsBlocker()
 	{
-		switch (tileData.tileType)
-		{
-			case TileData.TileType.match_object:
-			case TileData.TileType.row_breaker:
-			case TileData.TileType.column_breaker:
-			case TileData.TileType.bomb_breaker:
-			case TileData.TileType.x_breaker:
-			case TileData.TileType.rainbow:
-			case TileData.TileType.magnet:
-			case TileData.TileType.x_rainbow:
-			case TileData.TileType.bomb_rainbow:
-				return false;
-		}
-		return !IsColorCandy();
+		return !isHit && !isSpecialActivable && !IsColorCandy();
 	}
 
 	Tile GetWatermelonAnchor()

@@ -23,7 +23,9 @@ static class Program
 		}
 
 		Scene scene = SceneBuilder.Build(level, args.Length > 1 ? seed : (int?)null);
-		Settle(scene);
+		if (!Settle(scene)) {
+			return 1;
+		}
 
 		string line;
 		while ((line = Console.ReadLine()) != null) {
@@ -45,12 +47,19 @@ static class Program
 		return 0;
 	}
 
-	static void Settle(Scene scene)
+	/// <summary>
+	/// Runs the board until idle and prints it; false when the game built no board.
+	/// </summary>
+	static bool Settle(Scene scene)
 	{
 		if (!scene.RunUntilIdle()) {
 			Console.WriteLine("(the board is still busy)");
 		}
+		if (scene.mapController.gridList.Count == 0) {
+			return false;
+		}
 		Console.Write(scene.PrintBoard());
+		return true;
 	}
 
 	/// <summary>

@@ -494,8 +494,7 @@ public class MapController : MonoBehaviour
 
 	static bool IsColorless(Tile tile)
 	{
-		TileData.TileType type = tile.tileData.tileType;
-		return type == TileData.TileType.rainbow || type == TileData.TileType.magnet || type == TileData.TileType.x_rainbow || type == TileData.TileType.bomb_rainbow;
+		return tile.isSpecialActivable && !tile.isColored;
 	}
 
 	/// <summary>

@@ -367,7 +367,5 @@ public class Tile : MonoBehaviour
 		}
 		watermelon_I.Clear();
 		watermelon_Org = null;
-		combinedTarget = null;
-		isMatch = false;
 	}
 }

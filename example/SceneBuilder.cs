@@ -95,14 +95,10 @@ public class Scene
 	#endregion
 
 	#region Pointer:
-	public void Press(float x, float y)
-	{
-		pointer = new Vector3(x, y, 0);
-		Input.SetMouse(pointer, true);
-		Step();
-	}
-
-	public void Drag(float x, float y)
+	/// <summary>
+	/// The pointer held down at (x, y): a press, or a drag when it is down already.
+	/// </summary>
+	public void Hold(float x, float y)
 	{
 		pointer = new Vector3(x, y, 0);
 		Input.SetMouse(pointer, true);
@@ -117,14 +113,14 @@ public class Scene
 
 	public void Swap(int column1, int row1, int column2, int row2)
 	{
-		Press(column1, row1);
-		Drag(column2, row2);
+		Hold(column1, row1);
+		Hold(column2, row2);
 		Release();
 	}
 
 	public void Tap(int column, int row)
 	{
-		Press(column, row);
+		Hold(column, row);
 		Release();
 	}
 
@@ -134,9 +130,9 @@ public class Scene
 	public void DragBooster(Booster.BoosterType type, int column, int row)
 	{
 		Vector3 position = boosters[type].transform.position;
-		Press(position.x, position.y);
+		Hold(position.x, position.y);
 		Step(2);
-		Drag(column, row);
+		Hold(column, row);
 		Step(2);
 		Release();
 	}

@@ -84,8 +84,8 @@ public class BoosterTests
 		string board = scene.PrintBoard();
 		Booster booster = scene.Booster(ROW);
 
-		scene.Press(booster.transform.position.x, booster.transform.position.y);
-		scene.Drag(10, 12);
+		scene.Hold(booster.transform.position.x, booster.transform.position.y);
+		scene.Hold(10, 12);
 		Assert.Equal(new Vector3(10, 12, 0), booster.itemSprite.position);
 		scene.Release();
 		scene.RunUntilIdle();

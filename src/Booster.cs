@@ -216,6 +216,8 @@ public class Booster : UsableItem {
 				// demo.
 				grid.GetTile().gameObject.transform.localPosition=new Vector3(grid.GetTile().gameObject.transform.localPosition.x,grid.GetTile().gameObject.transform.localPosition.y,zGemPos);
 			}
+			LeanTween.move(obj,dest,timeMoveHand/15);
+			LeanTween.move(hand,new Vector3(dest.x,dest.y,zHandPos),timeMoveHand/15);
 		
 			// Shows for 8/15 ≈ 0.53 s, then hides for 8/5 = 1.6 s per cycle.
 			yield return new WaitForSeconds(timeMoveHand/15);

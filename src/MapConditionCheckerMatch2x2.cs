@@ -71,7 +71,8 @@ public class MapConditionCheckerMatch2x2 : IMapConditionChecker {
 
 		// 2x2 그리드들에 대하여 최종적으로 -> 2x2 -> 2x2-3 검사
 		for (int testGridIdx = 0; testGridIdx < checkingGroup.Count; testGridIdx++) {
-			int testGridMatchCount = 1;
+			// Counted over the whole square first, so the odd tile is found wherever it stands.
+			int testGridMatchCount = checkingGroup.FindAll(g => Tile.CheckSameHit(checkingGroup[testGridIdx].GetTile(), g.GetTile())).Count;
 			Grid diffColoredGrid = null;
 			Grid checkTargetGrid = null;
 
@@ -82,7 +83,7 @@ public class MapConditionCheckerMatch2x2 : IMapConditionChecker {
 					Tile checkGridTile = checkingGroup[checkGridIdx].GetTile();
 
 					if (Tile.CheckSameHit(testGridTile, checkGridTile)) {
-						testGridMatchCount++;
+						continue;
 					}
 					else {
 						// Once three tiles agree, the odd one can be replaced by a same-hit tile

@@ -208,7 +208,7 @@ public class MapConditionCheckerMatch3 : IMapConditionChecker
 				continue;
 			}
 			Grid gridInDir2 = gridInDir.GetGridInDir(direction);
-			if (gridInDir2 == null || gridInDir.gridData.gridType == GridData.GridType.NULL_GRID)
+			if (gridInDir2 == null || gridInDir2.gridData.gridType == GridData.GridType.NULL_GRID)
 			{
 				continue;
 			}

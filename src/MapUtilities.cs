@@ -89,7 +89,7 @@ public static class MapUtilities
 
 	/// <summary>
 	/// Row-major index list, with any width above 9 or not positive reset to 9 and any height above
-	/// 8 or not positive reset to 8. Every direction gives the same order.
+	/// 9 or not positive reset to 9. Every direction gives the same order.
 	/// </summary>
 	public static List<int> GetIndexList(int width, int height, Grid.Direction direction)
 	{
@@ -98,9 +98,9 @@ public static class MapUtilities
 		{
 			width = 9;
 		}
-		if (height > 8 || height <= 0)
+		if (height > 9 || height <= 0)
 		{
-			height = 8;
+			height = 9;
 		}
 		switch (direction)
 		{

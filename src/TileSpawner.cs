@@ -769,12 +769,13 @@ public class TileSpawner : MonoBehaviour
                                 float timeToInPortal = Mathf.Abs(spawnerGrid.gridPosition.Row + 1 - (portalInGrid.gridPosition.Row - 1)) * 0.1f * Grid.GetDropTimeModifierWithDirection(direction);
                                 float timeToMoveCenterGrid = Mathf.Abs((grid.gridPosition.Row) - (portalOutGrid.gridPosition.Row + 1)) * 0.1f * Grid.GetDropTimeModifierWithDirection(direction);
                                 time1 = time_move_waitPortal + timeToInPortal + timeToMoveCenterGrid;
+                                bool isFirstTile = i == lineOfSkySpawnPos;
                                 LeanTween.delayedCall(time_move_waitPortal, () =>
                                 {
                                     if (grid.GetTile() != null)
                                     {
                                         grid.GetTile().transform.localPosition = spawnerPosition;
-                                        if (i == lineOfSkySpawnPos)
+                                        if (isFirstTile)
                                         {
                                             grid.MoveTileThroughPortal(portalInPosition, portalOutPosition, timeToInPortal, timeToMoveCenterGrid, Tile.MoveFinishType.BOUNCE, true);
                                         }

@@ -26,7 +26,7 @@ public class LTDescr
 	internal float time, passed;
 	internal Action onComplete;
 	internal LeanTweenType ease = LeanTweenType.linear;
-	internal bool pingPong, reverse, started, dead;
+	internal bool pingPong, reverse, started, dead, world;
 	internal int repeat, legs;
 	public LTDescr setOnComplete(Action onComplete) { this.onComplete = onComplete; return this; }
 	public LTDescr setEase(LeanTweenType ease) { this.ease = ease; return this; }
@@ -51,7 +51,7 @@ public class LTDescr
 	{
 		switch (kind)
 		{
-			case Kind.Move: return target.transform.localPosition;
+			case Kind.Move: return world ? target.transform.position : target.transform.localPosition;
 			case Kind.Scale: return target.transform.localScale;
 			case Kind.Alpha:
 				SpriteRenderer sr = target.GetComponent<SpriteRenderer>();
@@ -70,7 +70,9 @@ public class LTDescr
 		Vector3 v = a + (b - a) * e;
 		if (ratio >= 1f)
 			v = b;
-		if (kind == Kind.Move)
+		if (kind == Kind.Move && world)
+			target.transform.position = v;
+		else if (kind == Kind.Move)
 			target.transform.localPosition = v;
 		else if (kind == Kind.Scale)
 			target.transform.localScale = v;
@@ -91,6 +93,7 @@ public static class LeanTween
 	public static int tweensRunning => tweens.Count(t => !t.dead && (!t.hasTarget || t.target));
 
 	public static LTDescr moveLocal(GameObject gameObject, Vector3 to, float time) => Add(gameObject, true, LTDescr.Kind.Move, to, time);
+	public static LTDescr move(GameObject gameObject, Vector3 to, float time) { LTDescr t = moveLocal(gameObject, to, time); t.world = true; return t; }
 	public static LTDescr scale(GameObject gameObject, Vector3 to, float time) => Add(gameObject, true, LTDescr.Kind.Scale, to, time);
 
 	// The alpha of the object's SpriteRenderer colour.

@@ -117,9 +117,15 @@ public class BoosterTests
 		// The tile is lifted to z -1 during the demo and put back at the gems' base z -0.2.
 		Assert.Equal(-1f, grid.GetTile().transform.localPosition.z);
 
-		// Shown for 8/15 s, then hidden for 8/5 s, then shown again.
-		scene.Step(40);
+		// Shown for 8/15 s while the copy and the hand move from the booster onto the tile, then
+		// hidden back at the booster for 8/5 s, then shown again.
+		Vector3 source = booster.itemSprite.position, half = (source + grid.GetTile().transform.position) / 2;
+		scene.Step(15);
+		Assert.Equal(half.x, copy.transform.position.x, 2);
+		Assert.Equal(half.y, scene.hand.transform.position.y, 2);
+		scene.Step(25);
 		Assert.False(copy.activeSelf || scene.hand.activeSelf);
+		Assert.Equal(source.y, copy.transform.position.y, 2);
 		scene.Step(100);
 		Assert.True(copy.activeSelf && scene.hand.activeSelf);
 

@@ -162,6 +162,34 @@ public class PlayTests
 		Assert.Equal(4, atInlet.grid.gridPosition.Column);
 		Assert.True(atInlet.grid.gridPosition.Row < 4);
 		Assert.True(Full(scene));
+
+		// On a fresh board a column breaker empties column 4 up to its spawner, so new tiles come
+		// in through the portal; the first of them plays the drop sound.
+		scene = SceneBuilder.Build(2, 7);
+		scene.RunUntilIdle();
+		Board.Calm(scene);
+		Board.Set(scene.TileAt(4, 6), BLUE, TileData.TileType.column_breaker);
+		int played = scene.audioSource.played.Count;
+		scene.mapController.ExecuteTile(scene.TileAt(4, 6), scene.GridAt(4, 6), true);
+		scene.mapController.StartProcessingPhase(false);
+		Assert.True(scene.RunUntilIdle());
+		Assert.Equal(1, scene.audioSource.played.Skip(played).Count(clip => clip == scene.soundController.dropClip));
+		Assert.True(Full(scene));
+		// With no start cells the fill order falls back to every cell of the 9-by-9 board.
+		Assert.Equal(Enumerable.Range(0, 81), MapUtilities.GetIndexListFromStartedIndex(scene.mapController.gridList, null, Grid.Direction.BOTTOM));
+	}
+
+	[Fact]
+	public void SquareMoveIsFoundWithTheOddGemAtItsCorner()
+	{
+		Scene scene = Board.Level1();
+		MapController map = scene.mapController;
+		// Oranges on three cells of the square at (1, 3), the odd gem at its anchor, and one beside it.
+		Board.Paint(scene, 4, ".oo", "o.o");
+
+		Assert.True(map.mapConditionCheckerMatch2x2.CheckAvailableMove());
+		Assert.Same(scene.GridAt(1, 3), map.helpGrid1);
+		Assert.Same(scene.GridAt(0, 3), map.helpGrid2);
 	}
 
 	[Fact]

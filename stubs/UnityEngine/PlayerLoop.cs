@@ -68,6 +68,8 @@ namespace UnityEngine
 						Call(m, "Update");
 				}
 				MouseEvents();
+				// Tweens run in the update phase, before the coroutines resume.
+				LeanTween.Update(deltaTime);
 				foreach (Coroutine co in coroutines.ToArray())
 				{
 					if (co.done || co.frame >= frame)
@@ -78,7 +80,6 @@ namespace UnityEngine
 						Advance(co);
 				}
 				coroutines.RemoveAll(co => co.done);
-				LeanTween.Update(deltaTime);
 				foreach (KeyValuePair<Object, float> d in destroys.ToArray())
 				{
 					if (d.Value <= Time.time + Eps)

@@ -6,15 +6,6 @@ using Xunit;
 
 public class BlockerTests
 {
-	// Level 2 idle with its gems recoloured so that nothing matches.
-	static Scene Level2()
-	{
-		Scene scene = SceneBuilder.Build(2, 7);
-		scene.RunUntilIdle();
-		Board.Calm(scene);
-		return scene;
-	}
-
 	static string Sprite(Scene scene, int column, int row)
 	{
 		return scene.TileAt(column, row).mainRender.sprite.name;
@@ -52,7 +43,7 @@ public class BlockerTests
 	[Fact]
 	public void IceCageBreaksOnAMatchAndTheNextClearTakesTheGem()
 	{
-		Scene scene = Level2();
+		Scene scene = Board.Level2();
 		Tile caged = scene.TileAt(2, 4);
 		Assert.False(caged.isSwappable);
 
@@ -74,7 +65,7 @@ public class BlockerTests
 	[Fact]
 	public void CagedGemAtTheStartOfACascadeLineLosesItsCageAndNeverBecomesSpecial()
 	{
-		Scene scene = Level2();
+		Scene scene = Board.Level2();
 		// Blue above the blue caged gem at (2, 4): a line of four found from the caged cell.
 		Board.Paint(scene, 7, "..b", "..b", "..b");
 		scene.mapController.StartProcessingPhase(false);
@@ -86,7 +77,7 @@ public class BlockerTests
 	[Fact]
 	public void BlockersShowTheLayerLeftAndAtNoneTheirCellRefills()
 	{
-		Scene scene = Level2();
+		Scene scene = Board.Level2();
 		// Green down column 6 (rows 1-3), next to the sugar, the cow and the yogurt cup.
 		Board.Paint(scene, 3, "......g", "......g", "......rg");
 		scene.Swap(7, 1, 6, 1);
@@ -108,7 +99,7 @@ public class BlockerTests
 	[Fact]
 	public void CandyLightsEachNewColourAndItsLastSetsOffTheMagicBomb()
 	{
-		Scene scene = Level2();
+		Scene scene = Board.Level2();
 		Tile candy = scene.TileAt(7, 3);
 		Assert.Equal(0, Lit(candy));
 		int lit = 0;
@@ -140,7 +131,7 @@ public class BlockerTests
 	[Fact]
 	public void WatermelonLosesOneLayerAMatchAndGoesWhole()
 	{
-		Scene scene = Level2();
+		Scene scene = Board.Level2();
 		Tile anchor = scene.TileAt(1, 2);
 		MatchNextToMelon(scene);
 		Assert.Equal("melon2", anchor.mainRender.sprite.name);
@@ -159,7 +150,7 @@ public class BlockerTests
 	[Fact]
 	public void CellLayersWearDownWithTheirEffectsAndThePopsicleIsCollected()
 	{
-		Scene scene = Level2();
+		Scene scene = Board.Level2();
 		List<EffectProbe> effects = EffectProbe.Watch(scene);
 		Assert.Equal("crack2", scene.GridAt(5, 1).dynamicRender.sprite.name);
 		Assert.Equal("honey", scene.GridAt(6, 1).dynamicRender.sprite.name);
@@ -199,7 +190,7 @@ public class BlockerTests
 	public void FinishedTurnsRaiseTheFountainToFourAndABoosterTurnDoesNot()
 	{
 		PlayerPrefs.SetInt("numberitem3", 1);
-		Scene scene = Level2();
+		Scene scene = Board.Level2();
 		Tile fountain = scene.TileAt(4, 2);
 		foreach (string sprite in new[] { "fount_red2", "fount_red3", "fount_red4", "fount_red4" })
 		{
@@ -211,7 +202,7 @@ public class BlockerTests
 		}
 		Assert.Equal(4, fountain.tileData.data);
 
-		scene = Level2();
+		scene = Board.Level2();
 		fountain = scene.TileAt(4, 2);
 		scene.DragBooster(Booster.BoosterType.BREAKER, 0, 7);
 		scene.RunUntilIdle();
@@ -250,7 +241,7 @@ public class BlockerTests
 	[Fact]
 	public void HitsThatDoNotCountAreGivenBack()
 	{
-		Scene scene = Level2();
+		Scene scene = Board.Level2();
 		Tile anchor = scene.TileAt(1, 2);
 		Tile candy = scene.TileAt(7, 3);
 
@@ -273,7 +264,7 @@ public class BlockerTests
 	[Fact]
 	public void ASecondCandyClearsWithoutASecondMagicBomb()
 	{
-		Scene scene = Level2();
+		Scene scene = Board.Level2();
 		foreach (char color in "brygp")
 		{
 			MatchNextToCandy(scene, color);

@@ -15,6 +15,15 @@ public static class Board
 		return scene;
 	}
 
+	// Level 2 idle with its gems recoloured so that nothing matches.
+	public static Scene Level2()
+	{
+		Scene scene = SceneBuilder.Build(2, 7);
+		scene.RunUntilIdle();
+		Calm(scene);
+		return scene;
+	}
+
 	// Colours (column + 2 * row) mod 5 make no line of three and no 2x2 anywhere.
 	public static void Calm(Scene scene)
 	{

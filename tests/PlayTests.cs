@@ -148,9 +148,7 @@ public class PlayTests
 	[Fact]
 	public void Level2RefillsThroughThePortal()
 	{
-		Scene scene = SceneBuilder.Build(2, 7);
-		scene.RunUntilIdle();
-		Board.Calm(scene);
+		Scene scene = Board.Level2();
 		// A match in column 3 fires a row breaker along row 3, which holds the portal's outlet.
 		Board.Set(scene.TileAt(3, 3), BLUE, TileData.TileType.row_breaker);
 		Board.Paint(scene, 2, "...b", "..br");
@@ -165,9 +163,7 @@ public class PlayTests
 
 		// On a fresh board a column breaker empties column 4 up to its spawner, so new tiles come
 		// in through the portal; the first of them plays the drop sound.
-		scene = SceneBuilder.Build(2, 7);
-		scene.RunUntilIdle();
-		Board.Calm(scene);
+		scene = Board.Level2();
 		Board.Set(scene.TileAt(4, 6), BLUE, TileData.TileType.column_breaker);
 		int played = scene.audioSource.played.Count;
 		scene.mapController.ExecuteTile(scene.TileAt(4, 6), scene.GridAt(4, 6), true);
@@ -195,9 +191,7 @@ public class PlayTests
 	[Fact]
 	public void Level2SlidesDiagonallyPastTheWatermelon()
 	{
-		Scene scene = SceneBuilder.Build(2, 7);
-		scene.RunUntilIdle();
-		Board.Calm(scene);
+		Scene scene = Board.Level2();
 		Board.Paint(scene, 2, "...b", ".bbr");
 		Tile melon = scene.TileAt(1, 2);
 		Tile cage = scene.TileAt(2, 4);

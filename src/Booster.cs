@@ -187,7 +187,7 @@ public class Booster : UsableItem {
 	{
         // A copy is moved instead of the real sprite so the draggable item stays at its root
         // during the demo.
-        GameObject objMove=Instantiate(itemSprite.gameObject,itemSprite.position,Quaternion.identity) as GameObject;
+        GameObject objMove=Instantiate(itemSprite.gameObject,itemSprite.position,Quaternion.identity);
 		Vector3 point=new Vector3(itemSprite.position.x,itemSprite.position.y,zMoveItemPos);
 		objMove.transform.SetParent(itemSprite.parent);
 		objMove.transform.position=point;

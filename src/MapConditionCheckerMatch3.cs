@@ -154,7 +154,7 @@ public class MapConditionCheckerMatch3 : IMapConditionChecker
 				grid2 = gridInDir;
 				grid3 = gridInDir2;
 			}
-			if (!(grid2 != null) || !(grid3 != null))
+			if (grid2 == null || grid3 == null)
 			{
 				continue;
 			}
@@ -169,7 +169,7 @@ public class MapConditionCheckerMatch3 : IMapConditionChecker
 					continue;
 				}
 				Tile tile4 = gridInDir3.GetTile();
-				if (!(tile4 == null) && tile4.isHit && tile4.isSwappable && Tile.CheckSameHit(grid3.GetTile(), tile4) && grid2.GetTile().tileData.tileModifierType != TileData.TileModifierType.ice_cage && gridInDir3.GetTile().tileData.tileModifierType != TileData.TileModifierType.ice_cage)
+				if (tile4 != null && tile4.isHit && tile4.isSwappable && Tile.CheckSameHit(grid3.GetTile(), tile4) && grid2.GetTile().tileData.tileModifierType != TileData.TileModifierType.ice_cage && gridInDir3.GetTile().tileData.tileModifierType != TileData.TileModifierType.ice_cage)
 				{
 					mapController.SetHelpGrid(grid2, gridInDir3);
 					return true;
@@ -213,7 +213,7 @@ public class MapConditionCheckerMatch3 : IMapConditionChecker
 				continue;
 			}
 			Tile tile3 = gridInDir2.GetTile();
-			if (!(tile3 == null) && tile3.isHit && Tile.CheckSameHit(tile, tile2, tile3))
+			if (tile3 != null && tile3.isHit && Tile.CheckSameHit(tile, tile2, tile3))
 			{
 				return true;
 			}
@@ -407,7 +407,7 @@ public class MapConditionCheckerMatch3 : IMapConditionChecker
 					}
 				}
 			}
-			direction = (Grid.Direction)(Grid.DIR_NUM - (int)direction);
+			direction = Grid.GetOpposedDir(direction);
 			if (direction != comeDir)
 			{
 				Grid gridInDir3 = targetGrid.GetGridInDir(direction);

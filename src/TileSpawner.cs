@@ -591,7 +591,7 @@ public class TileSpawner : MonoBehaviour
             {
                 Grid grid = mapController.gridList[indexList[i]];
 
-                if (grid == null || (int)grid.gridData.gridType == (int)GridData.GridType.NULL_GRID) continue;
+                if (grid == null || grid.gridData.gridType == GridData.GridType.NULL_GRID) continue;
 
                 if (ignoredGrids.Contains(grid)) continue;
 
@@ -733,7 +733,7 @@ public class TileSpawner : MonoBehaviour
                     }
 
                     Grid grid = processingGroup[i];
-                    if (grid != null && (int)grid.gridData.gridType != (int)GridData.GridType.NULL_GRID)
+                    if (grid != null && grid.gridData.gridType != GridData.GridType.NULL_GRID)
                     {
                         Tile t = PoolingManager.poolingManager.GetTile();
                         TileData d = mapController.tileManager.GetTileData(spawnerGrid);
@@ -830,7 +830,7 @@ public class TileSpawner : MonoBehaviour
                 {
                     Grid grid = mapController.gridList[indexList[i]];
 
-                    if (grid == null || (int)grid.gridData.gridType == (int)GridData.GridType.NULL_GRID) continue;
+                    if (grid == null || grid.gridData.gridType == GridData.GridType.NULL_GRID) continue;
                     Tile t = grid.GetTile();
                     if (t == null || !t.isDroppable || t.isMoving || t.isOnClearingProcess) continue;
 
@@ -844,7 +844,7 @@ public class TileSpawner : MonoBehaviour
                 {
                     Grid grid = mapController.gridList[indexList[i]];
 
-                    if (grid == null || (int)grid.gridData.gridType == (int)GridData.GridType.NULL_GRID) continue;
+                    if (grid == null || grid.gridData.gridType == GridData.GridType.NULL_GRID) continue;
                     if (grid.GetTile() != null) continue;
 
                     bool dropByPortal = false; // for portal
@@ -977,15 +977,15 @@ public class TileSpawner : MonoBehaviour
                 Grid.Direction diagonalDir = dirList[i];
 
                 Grid grid = rootGrid.GetGridInDir(diagonalDir);
-                if (grid == null || (int)grid.gridData.gridType == (int)GridData.GridType.NULL_GRID) continue;
+                if (grid == null || grid.gridData.gridType == GridData.GridType.NULL_GRID) continue;
 
                 Grid grid1 = grid.GetGridInDir(opposedDir);
                 // Skip a diagonal neighbour that can still be filled from above by a droppable
                 // tile, so a diagonal slide never takes a cell that a straight drop will fill.
-                if (grid1 != null && (int)grid1.gridData.gridType != (int)GridData.GridType.NULL_GRID && grid1.GetTile() != null && grid1.GetTile().isDroppable) continue;
+                if (grid1 != null && grid1.gridData.gridType != GridData.GridType.NULL_GRID && grid1.GetTile() != null && grid1.GetTile().isDroppable) continue;
 
                 Grid grid2 = grid.GetGridInDir(direction);
-                if (grid2 != null && (int)grid2.gridData.gridType != (int)GridData.GridType.NULL_GRID)
+                if (grid2 != null && grid2.gridData.gridType != GridData.GridType.NULL_GRID)
                 {
                     if (grid2.GetTile() != null && grid2.GetTile().isMoving) continue;
 
@@ -993,7 +993,7 @@ public class TileSpawner : MonoBehaviour
                     bool freeLeft = true;
                     // Also skip it when any tile below it in this column is still moving, so the
                     // slide does not collide with a tile that is falling.
-                    while (grid3 != null && (int)grid3.gridData.gridType != (int)GridData.GridType.NULL_GRID)
+                    while (grid3 != null && grid3.gridData.gridType != GridData.GridType.NULL_GRID)
                     {
                         if (grid3.GetTile() != null && grid3.GetTile().isMoving)
                         {

@@ -38,20 +38,17 @@ public class Booster : UsableItem {
 		if(type==BoosterType.BREAKER)
 		{
 			// A missing key reads as 0, so a booster never bought starts unusable.
-			int soLuongItem3=PlayerPrefs.GetInt("numberitem3");
-			this.counter=soLuongItem3;
+			this.counter=PlayerPrefs.GetInt("numberitem3");
 
 		}
 		if(type==BoosterType.COLUMN_BREAKER)
 		{
-            int soLuongItem2 = PlayerPrefs.GetInt("numberitem2");
-            this.counter=soLuongItem2;
+            this.counter=PlayerPrefs.GetInt("numberitem2");
 
 		}
 		if(type==BoosterType.ROW_BREAKER)
 		{
-            int soLuongItem1 = PlayerPrefs.GetInt("numberitem1");
-            this.counter=soLuongItem1;
+            this.counter=PlayerPrefs.GetInt("numberitem1");
 
 		}
 		UpdateDisplay();
@@ -104,9 +101,7 @@ public class Booster : UsableItem {
 	/// </summary>
 	public override bool Activate(Grid grid = null)
 	{
-		bool result = false;
-		float timeWait=0f;
-		result=ComboController.ActiveCombo(this.type,grid,skeleton,out timeWait);
+		bool result=ComboController.ActiveCombo(this.type,grid,skeleton,out float timeWait);
 		if(result==true)
 		{
 			// Holds gameplay while the combo plays out; released inside the delayed call below.

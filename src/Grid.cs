@@ -529,11 +529,7 @@ public class Grid : MonoBehaviour {
 	/// </summary>
 	public Grid GetGridInDir(Grid.Direction dir)
 	{
-		Grid grid = null;
-
-		grid = connectedList [(int)dir];
-
-		return grid;
+		return connectedList [(int)dir];
 	}
 
 	public bool HasGridInDir(Grid.Direction dir)

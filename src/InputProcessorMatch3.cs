@@ -119,16 +119,8 @@ public class InputProcessorMatch3 : IGameInputProcessor {
 		// 매치되는 그리드 찾기
 		matchedList.Clear();
 
-		int tempDirCount = 0;
-		int tempLengthCount = 0;
-		bool hitMatch2x2 = false;;
-		Grid.Direction tempMatchDir = Grid.Direction.UNKNOWN;
-
-		FindMatchInfoAt(grid, matchedList, out tempLengthCount, out tempDirCount, out tempMatchDir, out hitMatch2x2);
-
-		dirCount = tempDirCount;
-		lengthCount = tempLengthCount;
-		matchDirection = tempMatchDir;
+		bool hitMatch2x2;
+		FindMatchInfoAt(grid, matchedList, out lengthCount, out dirCount, out matchDirection, out hitMatch2x2);
 
 		// A 2x2 hit with fewer than three line matches clears the square and upgrades the tile at
 		// this grid.
@@ -274,8 +266,6 @@ public class InputProcessorMatch3 : IGameInputProcessor {
 				}
 				else {
 					// 2x2는 변환 위치에 있는 그리드가 타일 경험을 하지 못하도록 한다
-					Grid dependTarger = null;
-					
 					// When the upgrade combines tiles, the target grid is cleared in place rather
 					// than executed, so the new tile stays.
 					for (int i = 0; i < matchedList.Count; i++) {

@@ -281,16 +281,13 @@ public class MapConditionCheckerMatch3 : IMapConditionChecker
 		}
 		if (tile.tileData.tileType == TileData.TileType.rainbow || tile2.tileData.tileType == TileData.TileType.rainbow || tile.tileData.tileType == TileData.TileType.magnet || tile2.tileData.tileType == TileData.TileType.magnet)
 		{
-			Tile tile3;
 			Tile tile4;
 			if (tile.tileData.tileType == TileData.TileType.rainbow || tile.tileData.tileType == TileData.TileType.magnet)
 			{
-				tile3 = tile;
 				tile4 = tile2;
 			}
 			else
 			{
-				tile3 = tile2;
 				tile4 = tile;
 			}
 			if (tile4.isColored && tile4.isHit)
@@ -321,7 +318,6 @@ public class MapConditionCheckerMatch3 : IMapConditionChecker
 	/// </summary>
 	private bool CheckMatchNormalSwap(Tile testTile, Grid targetGrid, Grid.Direction comeDir)
 	{
-		bool result = false;
 		int num = 0;
 		int num2 = 0;
 		for (int i = 0; i < GameConstants.DIRECTIONS_CHECK_MATCHABLE3.Count; i++)
@@ -378,11 +374,7 @@ public class MapConditionCheckerMatch3 : IMapConditionChecker
 				num2++;
 			}
 		}
-		if (num >= 2)
-		{
-			result = true;
-		}
-		return result;
+		return num >= 2;
 	}
 
 	private bool TestColorMatchWildCard(Tile testIile, Grid targetGrid, Grid.Direction comeDir)

@@ -390,7 +390,6 @@ public static class MapUtilities
 			return null;
 		}
 		int num = 0;
-		int index = 0;
 		while (true)
 		{
 			num++;
@@ -398,8 +397,7 @@ public static class MapUtilities
 			{
 				break;
 			}
-			index = Random.Range(0, containsList.Count);
-			grid = containsList[index];
+			grid = containsList[Random.Range(0, containsList.Count)];
 			if (grid != null && grid.gridData.gridType != GridData.GridType.NULL_GRID)
 			{
 				tile = grid.GetTile();
@@ -427,7 +425,6 @@ public static class MapUtilities
 			return null;
 		}
 		int num = 0;
-		int index = 0;
 		while (true)
 		{
 			num++;
@@ -435,8 +432,7 @@ public static class MapUtilities
 			{
 				break;
 			}
-			index = Random.Range(0, containsList.Count);
-			grid = containsList[index];
+			grid = containsList[Random.Range(0, containsList.Count)];
 			if (exceptList != null && exceptList.Count > 0 && exceptList.Contains(grid))
 			{
 				continue;
@@ -467,7 +463,6 @@ public static class MapUtilities
 			return null;
 		}
 		int num = 0;
-		int index = 0;
 		while (true)
 		{
 			num++;
@@ -475,8 +470,7 @@ public static class MapUtilities
 			{
 				break;
 			}
-			index = Random.Range(0, containsList.Count);
-			grid = containsList[index];
+			grid = containsList[Random.Range(0, containsList.Count)];
 			if (exceptList != null && exceptList.Count > 0 && exceptList.Contains(grid))
 			{
 				continue;

@@ -848,8 +848,7 @@ public class TileSpawner : MonoBehaviour
                     if (grid.GetTile() != null) continue;
 
                     bool dropByPortal = false; // for portal
-                    float time = 0f;
-                    time = ShrinkTileAtGrid(grid, direction, ref dropByPortal);
+                    float time = ShrinkTileAtGrid(grid, direction, ref dropByPortal);
                     maxTime = maxTime > time ? maxTime : time;
                 }
             }

@@ -37,8 +37,8 @@ public class MapConditionCheckerMatch3 : IMapConditionChecker
 		}
 		for (int j = 0; j < mapController.gridList.Count; j++)
 		{
-			Grid grid2 = mapController.gridList[j];
-			if (CheckNormalGemMoveInGrid(grid2))
+			Grid grid = mapController.gridList[j];
+			if (CheckNormalGemMoveInGrid(grid))
 			{
 				return true;
 			}
@@ -135,43 +135,42 @@ public class MapConditionCheckerMatch3 : IMapConditionChecker
 				continue;
 			}
 			checkingGroup.Add(gridInDir2);
-			Grid grid2 = null;
-			Grid grid3 = null;
-			// grid2 is the odd cell to swap out and grid3 supplies the colour to bring in.
+			Grid oddGrid = null;
+			Grid colorGrid = null;
 			// Example: with tiles A A B, the third cell is odd and must receive another A.
 			if (Tile.CheckSameHit(tile, tile2))
 			{
-				grid2 = gridInDir2;
-				grid3 = grid;
+				oddGrid = gridInDir2;
+				colorGrid = grid;
 			}
 			else if (Tile.CheckSameHit(tile2, tile3))
 			{
-				grid2 = grid;
-				grid3 = gridInDir;
+				oddGrid = grid;
+				colorGrid = gridInDir;
 			}
 			else if (Tile.CheckSameHit(tile, tile3))
 			{
-				grid2 = gridInDir;
-				grid3 = gridInDir2;
+				oddGrid = gridInDir;
+				colorGrid = gridInDir2;
 			}
-			if (grid2 == null || grid3 == null)
+			if (oddGrid == null || colorGrid == null)
 			{
 				continue;
 			}
 			for (int j = 0; j < GameConstants.DIRECTIONS_SWAPPABLE.Count; j++)
 			{
 				Grid.Direction direction2 = GameConstants.DIRECTIONS_SWAPPABLE[j];
-				Grid gridInDir3 = grid2.GetGridInDir(direction2);
+				Grid gridInDir3 = oddGrid.GetGridInDir(direction2);
 				// Skipping cells already in the line stops a swap within the same three from
 				// counting as a move.
 				if (gridInDir3 == null || gridInDir3.gridData.gridType == GridData.GridType.NULL_GRID || checkingGroup.Contains(gridInDir3))
 				{
 					continue;
 				}
-				Tile tile4 = gridInDir3.GetTile();
-				if (tile4 != null && tile4.isHit && tile4.isSwappable && Tile.CheckSameHit(grid3.GetTile(), tile4) && grid2.GetTile().tileData.tileModifierType != TileData.TileModifierType.ice_cage && gridInDir3.GetTile().tileData.tileModifierType != TileData.TileModifierType.ice_cage)
+				Tile partnerTile = gridInDir3.GetTile();
+				if (partnerTile != null && partnerTile.isHit && partnerTile.isSwappable && Tile.CheckSameHit(colorGrid.GetTile(), partnerTile) && oddGrid.GetTile().tileData.tileModifierType != TileData.TileModifierType.ice_cage && gridInDir3.GetTile().tileData.tileModifierType != TileData.TileModifierType.ice_cage)
 				{
-					mapController.SetHelpGrid(grid2, gridInDir3);
+					mapController.SetHelpGrid(oddGrid, gridInDir3);
 					return true;
 				}
 			}
@@ -281,16 +280,16 @@ public class MapConditionCheckerMatch3 : IMapConditionChecker
 		}
 		if (tile.tileData.tileType == TileData.TileType.rainbow || tile2.tileData.tileType == TileData.TileType.rainbow || tile.tileData.tileType == TileData.TileType.magnet || tile2.tileData.tileType == TileData.TileType.magnet)
 		{
-			Tile tile4;
+			Tile partnerTile;
 			if (tile.tileData.tileType == TileData.TileType.rainbow || tile.tileData.tileType == TileData.TileType.magnet)
 			{
-				tile4 = tile2;
+				partnerTile = tile2;
 			}
 			else
 			{
-				tile4 = tile;
+				partnerTile = tile;
 			}
-			if (tile4.isColored && tile4.isHit)
+			if (partnerTile.isColored && partnerTile.isHit)
 			{
 				return true;
 			}
@@ -318,11 +317,11 @@ public class MapConditionCheckerMatch3 : IMapConditionChecker
 	/// </summary>
 	private bool CheckMatchNormalSwap(Tile testTile, Grid targetGrid, Grid.Direction comeDir)
 	{
-		int num = 0;
-		int num2 = 0;
+		int maxCount = 0;
+		int longLineCount = 0;
 		for (int i = 0; i < GameConstants.DIRECTIONS_CHECK_MATCHABLE3.Count; i++)
 		{
-			int num3 = 0;
+			int count = 0;
 			Grid.Direction direction = GameConstants.DIRECTIONS_CHECK_MATCHABLE3[i];
 			// The side the tile arrived from is skipped because that cell still holds the other
 			// swapped tile.
@@ -337,7 +336,7 @@ public class MapConditionCheckerMatch3 : IMapConditionChecker
 					}
 					if (Tile.CheckSameHit(testTile, tile))
 					{
-						num3++;
+						count++;
 					}
 					else
 					{
@@ -357,7 +356,7 @@ public class MapConditionCheckerMatch3 : IMapConditionChecker
 					}
 					if (Tile.CheckSameHit(testTile, tile2))
 					{
-						num3++;
+						count++;
 					}
 					else
 					{
@@ -365,25 +364,25 @@ public class MapConditionCheckerMatch3 : IMapConditionChecker
 					}
 				}
 			}
-			if (num3 > num)
+			if (count > maxCount)
 			{
-				num = num3;
+				maxCount = count;
 			}
-			if (num3 > 2)
+			if (count > 2)
 			{
-				num2++;
+				longLineCount++;
 			}
 		}
-		return num >= 2;
+		return maxCount >= 2;
 	}
 
-	private bool TestColorMatchWildCard(Tile testIile, Grid targetGrid, Grid.Direction comeDir)
+	private bool TestColorMatchWildCard(Tile testTile, Grid targetGrid, Grid.Direction comeDir)
 	{
-		int num = 0;
-		int num2 = 0;
+		int maxCount = 0;
+		int longLineCount = 0;
 		for (int i = 0; i < GameConstants.DIRECTIONS_CHECK_MATCHABLE3.Count; i++)
 		{
-			int num3 = 0;
+			int count = 0;
 			Grid.Direction direction = GameConstants.DIRECTIONS_CHECK_MATCHABLE3[i];
 			if (direction != comeDir)
 			{
@@ -414,13 +413,13 @@ public class MapConditionCheckerMatch3 : IMapConditionChecker
 					}
 				}
 			}
-			if (num3 > num)
+			if (count > maxCount)
 			{
-				num = num3;
+				maxCount = count;
 			}
-			if (num3 > 2)
+			if (count > 2)
 			{
-				num2++;
+				longLineCount++;
 			}
 		}
 		return false;

@@ -18,57 +18,57 @@ public static class MapUtilities
 		{
 		case Grid.Direction.BOTTOM_LEFT:
 		case Grid.Direction.BOTTOM:
-			for (int k = 0; k < 8; k++)
+			for (int column = 0; column < 8; column++)
 			{
-				for (int l = 0; l < 9; l++)
+				for (int row = 0; row < 9; row++)
 				{
-					list.Add(l * 8 + k);
+					list.Add(row * 8 + column);
 				}
 			}
 			break;
 		case Grid.Direction.BOTTOM_RIGHT:
-			for (int num5 = 0; num5 < 8; num5++)
+			for (int column = 0; column < 8; column++)
 			{
-				for (int num6 = 8; num6 >= 0; num6--)
+				for (int row = 8; row >= 0; row--)
 				{
-					list.Add(num6 * 8 + num5);
+					list.Add(row * 8 + column);
 				}
 			}
 			break;
 		case Grid.Direction.TOP_LEFT:
 		case Grid.Direction.TOP:
-			for (int m = 7; m >= 0; m--)
+			for (int column = 7; column >= 0; column--)
 			{
-				for (int n = 0; n < 9; n++)
+				for (int row = 0; row < 9; row++)
 				{
-					list.Add(n * 8 + m);
+					list.Add(row * 8 + column);
 				}
 			}
 			break;
 		case Grid.Direction.TOP_RIGHT:
-			for (int num3 = 7; num3 >= 0; num3--)
+			for (int column = 7; column >= 0; column--)
 			{
-				for (int num4 = 8; num4 >= 0; num4--)
+				for (int row = 8; row >= 0; row--)
 				{
-					list.Add(num4 * 8 + num3);
+					list.Add(row * 8 + column);
 				}
 			}
 			break;
 		case Grid.Direction.LEFT:
-			for (int num = 0; num < 9; num++)
+			for (int row = 0; row < 9; row++)
 			{
-				for (int num2 = 0; num2 < 8; num2++)
+				for (int column = 0; column < 8; column++)
 				{
-					list.Add(num * 8 + num2);
+					list.Add(row * 8 + column);
 				}
 			}
 			break;
 		case Grid.Direction.RIGHT:
-			for (int i = 8; i >= 0; i--)
+			for (int row = 8; row >= 0; row--)
 			{
-				for (int j = 0; j < 8; j++)
+				for (int column = 0; column < 8; column++)
 				{
-					list.Add(i * 8 + j);
+					list.Add(row * 8 + column);
 				}
 			}
 			break;
@@ -106,20 +106,20 @@ public static class MapUtilities
 		{
 		case Grid.Direction.BOTTOM:
 		case Grid.Direction.BOTTOM_LEFT:
-			for (int k = 0; k < height; k++)
+			for (int row = 0; row < height; row++)
 			{
-				for (int l = 0; l < width; l++)
+				for (int column = 0; column < width; column++)
 				{
-					list.Add(k * width + l);
+					list.Add(row * width + column);
 				}
 			}
 			break;
 		default:
-			for (int m = 0; m < height; m++)
+			for (int row = 0; row < height; row++)
 			{
-				for (int n = 0; n < width; n++)
+				for (int column = 0; column < width; column++)
 				{
-					list.Add(m * width + n);
+					list.Add(row * width + column);
 				}
 			}
 			break;
@@ -180,7 +180,7 @@ public static class MapUtilities
 		{
 			return null;
 		}
-		bool flag = false;
+		bool isStart = false;
 		for (int i = 0; i < gridList.Count; i++)
 		{
 			Grid grid = gridList[i];
@@ -193,10 +193,10 @@ public static class MapUtilities
 			{
 				continue;
 			}
-			flag = false;
+			isStart = false;
 			if (gridInDir == null)
 			{
-				flag = true;
+				isStart = true;
 			}
 			else
 			{
@@ -205,22 +205,22 @@ public static class MapUtilities
 					gridInDir = gridInDir.GetGridInDir(direction);
 					if (gridInDir == null)
 					{
-						flag = true;
+						isStart = true;
 						break;
 					}
 					if (gridInDir.gridData.gridStaticType == GridData.GridStaticType.SPAWNER_GRID)
 					{
-						flag = true;
+						isStart = true;
 						break;
 					}
 					if (gridInDir.gridData.gridType != GridData.GridType.NULL_GRID)
 					{
-						flag = false;
+						isStart = false;
 						break;
 					}
 				}
 			}
-			if (flag)
+			if (isStart)
 			{
 				list.Add(i);
 			}
@@ -239,97 +239,97 @@ public static class MapUtilities
 		{
 		case Grid.Direction.BOTTOM:
 		{
-			for (int l = 0; l < 9; l++)
+			for (int row = 0; row < 9; row++)
 			{
-				list.Add(l * 8);
+				list.Add(row * 8);
 			}
 			break;
 		}
 		case Grid.Direction.TOP:
 		{
-			for (int num5 = 0; num5 < 9; num5++)
+			for (int row = 0; row < 9; row++)
 			{
-				list.Add(num5 * 8 + 7);
+				list.Add(row * 8 + 7);
 			}
 			break;
 		}
 		case Grid.Direction.LEFT:
 		{
-			for (int num6 = 0; num6 < 8; num6++)
+			for (int column = 0; column < 8; column++)
 			{
-				list.Add(num6);
+				list.Add(column);
 			}
 			break;
 		}
 		case Grid.Direction.RIGHT:
 		{
-			for (int k = 0; k < 8; k++)
+			for (int column = 0; column < 8; column++)
 			{
-				list.Add(64 + k);
+				list.Add(64 + column);
 			}
 			break;
 		}
 		case Grid.Direction.CENTER:
 		{
-			for (int num2 = 0; num2 < 72; num2++)
+			for (int index = 0; index < 72; index++)
 			{
-				list.Add(num2);
+				list.Add(index);
 			}
 			break;
 		}
 		case Grid.Direction.BOTTOM_LEFT:
 		{
-			for (int num7 = 0; num7 < 9; num7++)
+			for (int row = 0; row < 9; row++)
 			{
-				list.Add(num7 * 8);
+				list.Add(row * 8);
 			}
-			for (int n = 0; n < 8; n++)
+			for (int column = 0; column < 8; column++)
 			{
-				list.Add(n);
+				list.Add(column);
 			}
 			break;
 		}
 		case Grid.Direction.BOTTOM_RIGHT:
 		{
-			for (int num8 = 0; num8 < 9; num8++)
+			for (int row = 0; row < 9; row++)
 			{
-				list.Add(num8 * 8);
+				list.Add(row * 8);
 			}
-			for (int m = 0; m < 8; m++)
+			for (int column = 0; column < 8; column++)
 			{
-				list.Add(64 + m);
+				list.Add(64 + column);
 			}
 			break;
 		}
 		case Grid.Direction.TOP_LEFT:
 		{
-			for (int num9 = 0; num9 < 9; num9++)
+			for (int row = 0; row < 9; row++)
 			{
-				list.Add(num9 * 8 + 7);
+				list.Add(row * 8 + 7);
 			}
-			for (int num = 0; num < 8; num++)
+			for (int column = 0; column < 8; column++)
 			{
-				list.Add(num);
+				list.Add(column);
 			}
 			break;
 		}
 		case Grid.Direction.TOP_RIGHT:
 		{
-			for (int num10 = 0; num10 < 9; num10++)
+			for (int row = 0; row < 9; row++)
 			{
-				list.Add(num10 * 8 + 7);
+				list.Add(row * 8 + 7);
 			}
-			for (int num3 = 0; num3 < 8; num3++)
+			for (int column = 0; column < 8; column++)
 			{
-				list.Add(64 + num3);
+				list.Add(64 + column);
 			}
 			break;
 		}
 		default:
 		{
-			for (int i = 0; i < 9; i++)
+			for (int row = 0; row < 9; row++)
 			{
-				list.Add(i * 8);
+				list.Add(row * 8);
 			}
 			break;
 		}
@@ -389,11 +389,11 @@ public static class MapUtilities
 		{
 			return null;
 		}
-		int num = 0;
+		int tries = 0;
 		while (true)
 		{
-			num++;
-			if (num > 200)
+			tries++;
+			if (tries > 200)
 			{
 				break;
 			}
@@ -424,11 +424,11 @@ public static class MapUtilities
 		{
 			return null;
 		}
-		int num = 0;
+		int tries = 0;
 		while (true)
 		{
-			num++;
-			if (num > 200)
+			tries++;
+			if (tries > 200)
 			{
 				break;
 			}
@@ -462,11 +462,11 @@ public static class MapUtilities
 		{
 			return null;
 		}
-		int num = 0;
+		int tries = 0;
 		while (true)
 		{
-			num++;
-			if (num > 200)
+			tries++;
+			if (tries > 200)
 			{
 				break;
 			}

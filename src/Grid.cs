@@ -110,25 +110,25 @@ public class Grid : MonoBehaviour {
 		mainRender = render;
 	}
 
-	public void SetStaticRender(Sprite sprite, bool enalbe = true){
-		staticRender.enabled = enalbe;
+	public void SetStaticRender(Sprite sprite, bool enable = true){
+		staticRender.enabled = enable;
 		// Static art is drawn at 80% of the cell size.
 		staticRender.transform.localScale = 0.8f * Vector3.one;
 		staticRender.sprite = sprite;
 	}
 
-	public void SetStaticRender(SpriteRenderer render, bool enalbe = true){
-		staticRender.enabled = enalbe;
+	public void SetStaticRender(SpriteRenderer render, bool enable = true){
+		staticRender.enabled = enable;
 		staticRender = render;
 	}
 
-	public void SetDynamicRender(Sprite sprite, bool enalbe = true){
-		dynamicRender.enabled = enalbe;
+	public void SetDynamicRender(Sprite sprite, bool enable = true){
+		dynamicRender.enabled = enable;
 		dynamicRender.sprite = sprite;
 	}
 
-	public void SetDynamicRender(SpriteRenderer render, bool enalbe = true){
-		dynamicRender.enabled = enalbe;
+	public void SetDynamicRender(SpriteRenderer render, bool enable = true){
+		dynamicRender.enabled = enable;
 		dynamicRender = render;
 	}
 

@@ -339,14 +339,14 @@ public class InputProcessorMatch3 : IGameInputProcessor {
 			return;
 		}
 
-		bool hasHorizontalMatch = false;
-		bool hasVerticalMatch = false;
+		bool hasPickDirMatch = false;
+		bool hasReverseDirMatch = false;
 		Grid.Direction dominantMatchDir = Grid.Direction.UNKNOWN;
 
 		addMagnetList.Clear();
 		for (int dirIdx = 0; dirIdx < GameConstants.DIRECTIONS_CHECK_MATCHABLE3.Count; dirIdx++) {
-			hasHorizontalMatch = false;
-			hasVerticalMatch = false;
+			hasPickDirMatch = false;
+			hasReverseDirMatch = false;
 
 			Grid.Direction pickDir = GameConstants.DIRECTIONS_CHECK_MATCHABLE3[dirIdx];
 			Grid.Direction reverseDir = Grid.GetOpposedDir (pickDir);
@@ -367,7 +367,7 @@ public class InputProcessorMatch3 : IGameInputProcessor {
 				if (Tile.CheckSameHit(beforeTile, tempTile)) {
 					findMatchTempList.Add(tempGrid);
 					colorCount++;
-					hasHorizontalMatch = true;
+					hasPickDirMatch = true;
 				}
 				else {
 					break;
@@ -389,7 +389,7 @@ public class InputProcessorMatch3 : IGameInputProcessor {
 				if (Tile.CheckSameHit(beforeTile, tempTile)) {
 					findMatchTempList.Add(tempGrid);
 					colorCount++;
-					hasVerticalMatch = true;
+					hasReverseDirMatch = true;
 				}
 				else {
 					break;
@@ -437,7 +437,7 @@ public class InputProcessorMatch3 : IGameInputProcessor {
 
 			// Same-hit tiles on both sides of the grid add one to the direction count unless the
 			// run is already five long.
-			if (hasHorizontalMatch && hasVerticalMatch && matchLength < 4) {
+			if (hasPickDirMatch && hasReverseDirMatch && matchLength < 4) {
 				matchDirCount++;
 			}
 			
@@ -460,11 +460,11 @@ public class InputProcessorMatch3 : IGameInputProcessor {
 		// 영역 2x2를 체크하여 삭제함
 		int condCornerMatchCountMax = 0;
 		// 코너 테스트 
-		for (int pickDir = 0; pickDir < GameConstants.CORNER_ARRAY.Length; pickDir++) {
+		for (int cornerIdx = 0; cornerIdx < GameConstants.CORNER_ARRAY.Length; cornerIdx++) {
 			match2x2List.Clear();
 			condCornerMatchCountMax = 0;
 
-			List<Grid.Direction> cornerDirArr = GameConstants.CORNER_ARRAY[pickDir];
+			List<Grid.Direction> cornerDirArr = GameConstants.CORNER_ARRAY[cornerIdx];
 			for (int dirIdx = 0; dirIdx < cornerDirArr.Count; dirIdx++) {
 				Grid.Direction dir = cornerDirArr[dirIdx];
 

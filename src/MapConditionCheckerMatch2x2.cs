@@ -196,12 +196,12 @@ public class MapConditionCheckerMatch2x2 : IMapConditionChecker {
 	}
 
 
-	public bool CheckMatchSwap(Tile testIile, Grid targetGrid, Grid.Direction comeDir) {
-		if (testIile == null || !testIile.isHit) {
+	public bool CheckMatchSwap(Tile testTile, Grid targetGrid, Grid.Direction comeDir) {
+		if (testTile == null || !testTile.isHit) {
 			return false;
 		}
 
-		return CheckMatchNormalSwap(testIile, targetGrid, comeDir);
+		return CheckMatchNormalSwap(testTile, targetGrid, comeDir);
 	}
 
 	/// <summary> 노말 스왑 가능여부 체크 </summary>

@@ -53,10 +53,10 @@ public class TileSpawner : MonoBehaviour
 		#region Tile operations:
 		public Tile CreateNewTile()
 		{
-			GameObject prefab = GameObject.Instantiate(tilePrefab.gameObject, Vector3.zero, Quaternion.identity);
-			if (prefab != null)
+			GameObject tileObject = GameObject.Instantiate(tilePrefab.gameObject, Vector3.zero, Quaternion.identity);
+			if (tileObject != null)
 			{
-				Tile tile = prefab.GetComponent<Tile>();
+				Tile tile = tileObject.GetComponent<Tile>();
 				return tile;
 			}
 			return null;
@@ -66,11 +66,11 @@ public class TileSpawner : MonoBehaviour
 		{
 			if (grid != null && !string.IsNullOrEmpty(pObject.type_Object))
 			{
-				GameObject prefab = GameObject.Instantiate(tilePrefab.gameObject, position, Quaternion.identity);
-				if (prefab != null)
+				GameObject tileObject = GameObject.Instantiate(tilePrefab.gameObject, position, Quaternion.identity);
+				if (tileObject != null)
 				{
-					prefab.transform.SetParent(grid.dynamicComponents);
-					Tile tile = prefab.GetComponent<Tile>();
+					tileObject.transform.SetParent(grid.dynamicComponents);
+					Tile tile = tileObject.GetComponent<Tile>();
 					if (tile != null)
 					{
 						P_Object _data = new P_Object();
@@ -655,14 +655,14 @@ public class TileSpawner : MonoBehaviour
             Grid portalInGrid = null;
             Grid portalOutGrid = null;
             int portalSpawnPos = 0;
-            bool isLeftAvaiableGrid = false;
+            bool isLeftAvailableGrid = false;
 
             int lineOfSkySpawnPos = 0;
             // Tiles are spawned only when the patch ends in a spawner grid. A patch that ends
-            // anywhere else leaves isLeftAvaiableGrid false and spawns nothing.
+            // anywhere else leaves isLeftAvailableGrid false and spawns nothing.
             if (processingGroup[processingGroup.Count-1].gridData.gridStaticType != GridData.GridStaticType.SPAWNER_GRID) // no sky spawner at the end of the patch
             {
-                isLeftAvaiableGrid = false;
+                isLeftAvailableGrid = false;
             }
             else // sky spawner at the end of the patch
             {
@@ -704,19 +704,19 @@ public class TileSpawner : MonoBehaviour
 
                     if (isFreeLeft)
                     {
-                        isLeftAvaiableGrid = true;
+                        isLeftAvailableGrid = true;
                         lineOfSkySpawnPos = i;
                         break;
                     }
                 }
             }
 
-            if (isLeftAvaiableGrid)
+            if (isLeftAvailableGrid)
             {
                 // Tile creation
                 int additionalId = 0;
                 // The spawner grid is always the last entry of the patch here, because
-                // isLeftAvaiableGrid is only set when the last entry is a SPAWNER_GRID.
+                // isLeftAvailableGrid is only set when the last entry is a SPAWNER_GRID.
                 Grid spawnerGrid = processingGroup[processingGroup.Count - 1];
                 for (int i = lineOfSkySpawnPos; i < processingGroup.Count; i++)
                 {
@@ -865,19 +865,19 @@ public class TileSpawner : MonoBehaviour
             Grid.Direction opposedDir = Grid.GetOpposedDir(direction);
 
             bool isDropByPortal = false;
-            Grid nextPortal = null;
+            Grid nextGrid = null;
             Grid tempPortalIn = null;
-            Grid tempprtalOut = null;
+            Grid tempPortalOut = null;
             if (rootGrid.gridData.gridStaticType == GridData.GridStaticType.PORTAL_GRID && rootGrid.portal != null && rootGrid.portal.portalType == Portal.PortalType.OUTLET && rootGrid.portal.portalMatched != null && rootGrid.portal.portalMatched.grid != null)
             {
                 isDropByPortal = true;
-                tempprtalOut = rootGrid;
+                tempPortalOut = rootGrid;
                 tempPortalIn = rootGrid.portal.portalMatched.grid;
-                nextPortal = rootGrid.portal.portalMatched.grid;
+                nextGrid = rootGrid.portal.portalMatched.grid;
             }
             else
             {
-                nextPortal = rootGrid.GetGridInDir(opposedDir);
+                nextGrid = rootGrid.GetGridInDir(opposedDir);
             }
 
             Grid validGrid = null;
@@ -885,21 +885,21 @@ public class TileSpawner : MonoBehaviour
             // Walk upward, through portals, until the first occupied grid. If that tile cannot
             // fall, or is moving or being cleared, nothing drops. distance counts the rows
             // crossed, and the drop time is based on it.
-            while (nextPortal != null && nextPortal != rootGrid && !nextPortal.isBottom)
+            while (nextGrid != null && nextGrid != rootGrid && !nextGrid.isBottom)
             {
-                Tile t = nextPortal.GetTile();
+                Tile t = nextGrid.GetTile();
                 if (t == null)
                 {
-                    if (nextPortal.gridData.gridStaticType == GridData.GridStaticType.PORTAL_GRID && nextPortal.portal != null && nextPortal.portal.portalType == Portal.PortalType.OUTLET && nextPortal.portal.portalMatched != null && nextPortal.portal.portalMatched.grid != null)
+                    if (nextGrid.gridData.gridStaticType == GridData.GridStaticType.PORTAL_GRID && nextGrid.portal != null && nextGrid.portal.portalType == Portal.PortalType.OUTLET && nextGrid.portal.portalMatched != null && nextGrid.portal.portalMatched.grid != null)
                     {
                         isDropByPortal = true;
-                        tempprtalOut = nextPortal;
-                        tempPortalIn = nextPortal.portal.portalMatched.grid;
-                        nextPortal = nextPortal.portal.portalMatched.grid;
+                        tempPortalOut = nextGrid;
+                        tempPortalIn = nextGrid.portal.portalMatched.grid;
+                        nextGrid = nextGrid.portal.portalMatched.grid;
                     }
                     else
                     {
-                        nextPortal = nextPortal.GetGridInDir(opposedDir);
+                        nextGrid = nextGrid.GetGridInDir(opposedDir);
                     }
 
                     distance++;
@@ -915,18 +915,18 @@ public class TileSpawner : MonoBehaviour
                     // and the two lines below never run.
                     if (t.isDroppable)
                     {
-                        validGrid = nextPortal;
+                        validGrid = nextGrid;
                         break;
                     }
 
-                    nextPortal = nextPortal.GetGridInDir(opposedDir);
+                    nextGrid = nextGrid.GetGridInDir(opposedDir);
                     distance++;
                 }
             }
 
-            // nextPortal is validGrid whenever validGrid is set, so this reads the tile that is
+            // nextGrid is validGrid whenever validGrid is set, so this reads the tile that is
             // about to fall.
-            if (validGrid != null && validGrid.gridData.gridType != GridData.GridType.NULL_GRID && !nextPortal.GetTile().isMoving)
+            if (validGrid != null && validGrid.gridData.gridType != GridData.GridType.NULL_GRID && !nextGrid.GetTile().isMoving)
             {
                 // The tile is moved in the grid model before its animation starts, so later grids
                 // in the same pass already see this grid as filled and the source grid as empty.
@@ -938,9 +938,9 @@ public class TileSpawner : MonoBehaviour
                 if (isDropByPortal)
                 {
                     Vector3 portalInPosition = new Vector3(tempPortalIn.gridPosition.Column, tempPortalIn.gridPosition.Row - 1) - new Vector3(rootGrid.gridPosition.Column, rootGrid.gridPosition.Row);
-                    Vector3 portalOutPosition = new Vector3(tempprtalOut.gridPosition.Column, tempprtalOut.gridPosition.Row + 1) - new Vector3(rootGrid.gridPosition.Column, rootGrid.gridPosition.Row);
+                    Vector3 portalOutPosition = new Vector3(tempPortalOut.gridPosition.Column, tempPortalOut.gridPosition.Row + 1) - new Vector3(rootGrid.gridPosition.Column, rootGrid.gridPosition.Row);
                     float timeToInPortal = Mathf.Abs(validGrid.gridPosition.Row - (tempPortalIn.gridPosition.Row - 1)) * 0.1f * Grid.GetDropTimeModifierWithDirection(direction);
-                    float timeToMoveCenterGrid = Mathf.Abs((rootGrid.gridPosition.Row) - (tempprtalOut.gridPosition.Row + 1)) * 0.1f * Grid.GetDropTimeModifierWithDirection(direction);
+                    float timeToMoveCenterGrid = Mathf.Abs((rootGrid.gridPosition.Row) - (tempPortalOut.gridPosition.Row + 1)) * 0.1f * Grid.GetDropTimeModifierWithDirection(direction);
                     time = timeToInPortal + timeToMoveCenterGrid + rootGrid.MoveTileThroughPortal(portalInPosition, portalOutPosition, timeToInPortal, timeToMoveCenterGrid, Tile.MoveFinishType.BOUNCE, false);
                 }
                 else
